@@ -1,0 +1,5 @@
+[System.Serializable]
+public class SavedData{
+	public Cell[,] cells;
+	public VehicleToSave[] vehs;
+}
