@@ -82,7 +82,7 @@ public static class Level {
 		GM.Shops = new Shop[types.Length];
 		for(int i=0; i<types.Length; i++)
 		{
-			GameObject go = Obj(names[i], null, new Vector3(300, 0, 200+15*i));
+			GameObject go = Obj(names[i], null, new Vector3(300, 0, 200+20*i));
 			Shop shop = GM.Shops[i] = go.AddComponent<Shop>();
 			shop.Shop_Type = types[i];
 			shop.ResourceCost = types[i]==2 ? 30 : types[i]==3 ? 40 : 55;

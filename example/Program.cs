@@ -45,7 +45,7 @@ public static class Program {
 				case "fast": gm.SuperFastTime(); break;
 				case "menu": gm.Button_BackToMenu(); break;
 				case "save": gm.ACM.Save(); break;
-				case "load": gm.ACM.Load_BTN(); break;
+				case "load": gm.ACM.Load_BTN(); Engine.Step(); break;
 				case "status": Status(gm); break;
 				case "map": Map(gm); break;
 				case "quit": return;
