@@ -120,8 +120,6 @@ namespace UnityEngine
 		public string name;
 		internal bool destroyed;
 
-		public override string ToString() { return name; }
-
 		// Clones the whole tree; references the clones hold into the original tree point at the clones.
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{

@@ -5,15 +5,20 @@ using Xunit;
 public class RuleTests : LevelTest {
 
 	[Fact]
-	public void BuyingShortOfMoneyFillsAsFarAsItGoes()
+	public void WaterAndFertilizerFillAndShortOfMoneyFillAsFarAsItGoes()
 	{
 		NewLevel();
 		PseudoCollisionDetector sprayer = Hitch("WaterSprayer");
-		gm.money = 200;
 		MoveTo("WaterShop");
-		Assert.Equal("200", gm.TotalCost_txt.text);
 		gm.Button_Shop();
-		Assert.Equal(40, sprayer.ChargeOfTheInstrument);
+		Assert.Equal(new[] {100f, 20000 - 100 * 5}, new[] {sprayer.ChargeOfTheInstrument, gm.money});
+		gm.PlugUnplug();
+		sprayer = Hitch("FertilizerSprayer");
+		gm.money = 300;
+		MoveTo("FertilizerShop");
+		Assert.Equal("300", gm.TotalCost_txt.text);
+		gm.Button_Shop();
+		Assert.Equal(20, sprayer.ChargeOfTheInstrument);
 		Assert.Equal("0", gm.Money_Text.text);
 	}
 
@@ -61,6 +66,10 @@ public class RuleTests : LevelTest {
 		MoveTo("WheatGranary");
 		gm.Button_Shop();
 		Assert.Equal(new[] {50f, 30}, new[] {truck.ChargeOfTheInstrument, gm.Shops[3].ResourseAmount});
+		truck.TypeOfSeed = 0;
+		truck.ChargeOfTheInstrument = 0;
+		gm.Button_Shop();
+		Assert.Equal(new[] {1f, 30}, new[] {truck.TypeOfSeed, truck.ChargeOfTheInstrument});
 	}
 
 	[Fact]
