@@ -96,10 +96,7 @@ public class JobTests : LevelTest {
 		Assert.Equal(new[] {2f, 100}, new[] {seeder.TypeOfSeed, seeder.ChargeOfTheInstrument});
 		Assert.Equal(money - 100 * 40, gm.money);
 
-		PseudoCollisionDetector combine = gm.Vehicles[1].GetComponent<WherIsMyConnectionPoint>().PCD;
-		combine.TypeOfSeed = 2;
-		combine.ChargeOfTheInstrument = 30;
-		gm.NextVehicle();
+		DriveLoadedCombine(2, 30);
 		MoveTo("RyeGranary");
 		gm.Button_Shop();
 		Assert.Equal("30", gm.Shops[4].ShopText.text);

@@ -34,6 +34,16 @@ public abstract class LevelTest {
 	protected void MoveTo(Vector3 p) { gm.CurrentVehicle.transform.position = p; Engine.Step(); }
 	protected void MoveTo(string name) { MoveTo(GameObject.Find(name).transform.position); }
 
+	// Switches to the combine, loaded with grain of the given seed.
+	protected PseudoCollisionDetector DriveLoadedCombine(int seed, float load)
+	{
+		PseudoCollisionDetector combine = gm.Vehicles[1].GetComponent<WherIsMyConnectionPoint>().PCD;
+		combine.TypeOfSeed = seed;
+		combine.ChargeOfTheInstrument = load;
+		gm.NextVehicle();
+		return combine;
+	}
+
 	// Parks the tractor, facing north, with its connection point on the instrument, and hitches it.
 	protected PseudoCollisionDetector Hitch(string name)
 	{

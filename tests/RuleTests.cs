@@ -42,10 +42,7 @@ public class RuleTests : LevelTest {
 	public void GranaryTakesOnlyItsGrainAndTruckLoadsUpToCapacityOrStock()
 	{
 		NewLevel();
-		PseudoCollisionDetector combine = gm.Vehicles[1].GetComponent<WherIsMyConnectionPoint>().PCD;
-		combine.TypeOfSeed = 3;
-		combine.ChargeOfTheInstrument = 40;
-		gm.NextVehicle();
+		PseudoCollisionDetector combine = DriveLoadedCombine(3, 40);
 		MoveTo("WheatGranary");
 		gm.Button_Shop();
 		Assert.Equal(40, combine.ChargeOfTheInstrument);
