@@ -85,7 +85,7 @@ public static class Level {
 			GameObject go = Obj(names[i], null, new Vector3(300, 0, 200+20*i));
 			Shop shop = GM.Shops[i] = go.AddComponent<Shop>();
 			shop.Shop_Type = types[i];
-			shop.ResourceCost = types[i]==2 ? 30 : types[i]==3 ? 40 : 55;
+			shop.ResourceCost = types[i]==2 ? 30 : types[i]==3 ? 40 : types[i]==4 ? 55 : 0;
 			shop.GrainCost = new float[] {50, 60, 80};
 			shop.ShopText = go.AddComponent<Text>();
 			shop.UpdateText();
