@@ -56,7 +56,7 @@ public class AllCellsManager : MonoBehaviour {
 		int coord_x = Mathf.RoundToInt ((posit.x-350f) / CellSize);
 		int coord_z = Mathf.RoundToInt ((posit.z-200f) / CellSize);
 
-		if (coord_x > 0 && coord_x < MaxX && coord_z > 0 && coord_z < MaxZ) {
+		if (coord_x >= 0 && coord_x < MaxX && coord_z >= 0 && coord_z < MaxZ) {
 			SingleCellController scc = _singleCellContr [coord_x, coord_z];
 			switch (PCD.TypeOfInstrument) {
 			case 1: //плуг
@@ -258,9 +258,10 @@ public class AllCellsManager : MonoBehaviour {
 		GM.UpdateMoney ();
 		if (File.Exists (Application.persistentDataPath + "/playerInfo.dat")) {
 			BinaryFormatter bf = new BinaryFormatter ();
-			FileStream file = File.Open(Application.persistentDataPath + "/playerInfo.dat", FileMode.Open);
-			SavedData data = (SavedData)bf.Deserialize (file);
-			file.Close ();
+			SavedData data;
+			using (FileStream file = File.Open(Application.persistentDataPath + "/playerInfo.dat", FileMode.Open)) {
+				data = (SavedData)bf.Deserialize (file);
+			}
 			for (int x = 0; x < MaxX; x++) {
 				for (int z = 0; z < MaxZ; z++) {
 					_singleCellContr [x, z].Plugged = data.cells [x, z].Plugged;
@@ -285,7 +286,7 @@ public class AllCellsManager : MonoBehaviour {
 				Destroy (GM.Vehicles [i]);
 			}
 			GM.Vehicles.Clear ();
-			MaximumAvailableVehicles = PlayerPrefs.GetInt("AmountOfBoughtVehicles");
+			MaximumAvailableVehicles = data.vehs.Length;
 			for (int i = 0; i < MaximumAvailableVehicles; i++) {
 				VehicleToSave v = data.vehs [i];
 				GameObject newObj = Instantiate (VehiclesPrefabs [v.VehiclePrefab_index], 

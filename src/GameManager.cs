@@ -443,7 +443,7 @@ public class GameManager : MonoBehaviour {
 			// Towing caps top speed at 40 until unhitched.
 			CurrentVehicle.GetComponent<RCCCarControllerV2>().maxspeed=40;
 
-			if(Vector3.Dot(NearestInstrument.transform.forward,CurrentVehicleConnectionPoint.transform.forward) > -10.8f)
+			if(Vector3.Dot(NearestInstrument.transform.forward,CurrentVehicleConnectionPoint.transform.forward) > -0.8f)
 			{
 				// The instrument is snapped onto the connection point before the joint is set so
 				// the auto-configured anchor matches that pose.
@@ -503,26 +503,12 @@ public class GameManager : MonoBehaviour {
 						{
 							ImageForShopButton.sprite=IconsForShopButton[0];
 							//Total Cost calculation
-							if(Shops[CurrentShop].Shop_Type==2 || Curr_PCD.TypeOfSeed==2) //This means shop=this grain or tank = this grain. So it means that I can't fix my tank
+							if(Curr_PCD.TypeOfSeed==Shops[CurrentShop].Shop_Type-1 || Curr_PCD.TypeOfSeed==0) //Shop 2, 3, 4 sells seed 1, 2, 3. Tank = this grain or empty, so the tank is topped up
 							{
-								ShowMeTotalMoneyText(true, Curr_PCD.ChargeOfTheInstrument,Curr_PCD.MaxCapacity,30);
-							}else//another grain or empty tank
+								ShowMeTotalMoneyText(true, Curr_PCD.ChargeOfTheInstrument,Curr_PCD.MaxCapacity,Shops[CurrentShop].ResourceCost);
+							}else//another grain, thrown away
 							{
-								ShowMeTotalMoneyText(true,0,Curr_PCD.MaxCapacity,30);
-							}
-							if(Shops[CurrentShop].Shop_Type==3 || Curr_PCD.TypeOfSeed==3)
-							{
-								ShowMeTotalMoneyText(true, Curr_PCD.ChargeOfTheInstrument,Curr_PCD.MaxCapacity,40);
-							}else
-							{
-								ShowMeTotalMoneyText(true,0,Curr_PCD.MaxCapacity,30);
-							}
-							if(Shops[CurrentShop].Shop_Type==4 || Curr_PCD.TypeOfSeed==4)
-							{
-								ShowMeTotalMoneyText(true, Curr_PCD.ChargeOfTheInstrument,Curr_PCD.MaxCapacity,55);
-							}else
-							{
-								ShowMeTotalMoneyText(true,0,Curr_PCD.MaxCapacity,30);
+								ShowMeTotalMoneyText(true,0,Curr_PCD.MaxCapacity,Shops[CurrentShop].ResourceCost);
 							}
 
 

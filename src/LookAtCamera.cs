@@ -27,14 +27,15 @@ public class LookAtCamera : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
 	{
-		// The label of the instrument in use is hidden, and the others turn to face the camera.
+		// The label of the instrument in use is hidden, and the others turn to face the camera
+		// (a canvas is read from behind, so its forward axis points away from the camera).
 		if(GM.Curr_PCD==PCD)
 		{
 			canv.enabled=false;
 		}else
 		{
 			canv.enabled=true;
-			MyTransform.LookAt(cam.position);
+			MyTransform.rotation=Quaternion.LookRotation(MyTransform.position-cam.position);
 
 		}	
 	}

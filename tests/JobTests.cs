@@ -91,6 +91,7 @@ public class JobTests : LevelTest {
 		PseudoCollisionDetector seeder = Hitch("Seeder");
 		MoveTo("RyeSeedShop");
 		Assert.True(gm.GUI_buy_button.activeSelf);
+		Assert.Equal("4000", gm.TotalCost_txt.text);
 		float money = gm.money;
 		gm.Button_Shop();
 		Assert.Equal(new[] {2f, 100}, new[] {seeder.TypeOfSeed, seeder.ChargeOfTheInstrument});
@@ -198,6 +199,16 @@ public class JobTests : LevelTest {
 		Assert.Equal(money, gm.money);
 		Assert.Equal("12", gm.Shops[3].ShopText.text);
 		Assert.Equal(1, gm.GetComponent<TutorialManager>().TutorialProgress);
+
+		// A save of eight machines, loaded after a new game of nine.
+		gm.Instruments.RemoveAt(0);
+		gm.ACM.Save();
+		PlayerPrefs.SetInt("LoadGame", 0);
+		Application.LoadLevel(1);
+		Frames(2);
+		Level.GM.ACM.Load_BTN();
+		Frames(2);
+		Assert.Equal(8, Level.GM.Vehicles.Count + Level.GM.Instruments.Count);
 	}
 
 	[Fact]
@@ -262,8 +273,8 @@ public class JobTests : LevelTest {
 		Assert.False(labels.Single(l => l.GetComponentInParent<PseudoCollisionDetector>() == plough).GetComponent<Canvas>().enabled);
 		Transform seeder = labels.Single(l => l.GetComponentInParent<PseudoCollisionDetector>() == Machine("Seeder").GetComponent<PseudoCollisionDetector>()).transform;
 		Assert.True(seeder.GetComponent<Canvas>().enabled);
-		Vector3 toCamera = Camera.main.transform.position - seeder.position;
-		Assert.True(Vector3.Dot(seeder.forward, toCamera) > 0.99 * System.Math.Sqrt(toCamera.sqrMagnitude));
+		Vector3 fromCamera = seeder.position - Camera.main.transform.position;
+		Assert.True(Vector3.Dot(seeder.forward, fromCamera) > 0.99 * System.Math.Sqrt(fromCamera.sqrMagnitude));
 	}
 
 	[Fact]
