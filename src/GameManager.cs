@@ -45,7 +45,6 @@ public class GameManager : MonoBehaviour {
 
 	public GameObject[] Shops_GO;
 	public Shop[] Shops;
-	private Shop zxc;
 	private int CurrentShop = 0;
 	private bool ShopIsOn = false;
 
@@ -371,14 +370,14 @@ public class GameManager : MonoBehaviour {
 		Curr_PCD=null;
 		if(CurrentVehicle.tag=="Traktor")
 		{
-			GameObject[] zxc0=GameObject.FindGameObjectsWithTag("Instrument");
-			for(int i=0; i<zxc0.Length;i++)
+			GameObject[] TaggedInstruments=GameObject.FindGameObjectsWithTag("Instrument");
+			for(int i=0; i<TaggedInstruments.Length;i++)
 			{
 				// Type 5 is excluded here and in the nearest-instrument searches because harvester
 				// detectors are not hitched by the plug button.
-				if(zxc0[i].GetComponent<PseudoCollisionDetector>().TypeOfInstrument!=5 && zxc0[i].GetComponent<HingeJoint>().connectedBody==CurVehConPoint)
+				if(TaggedInstruments[i].GetComponent<PseudoCollisionDetector>().TypeOfInstrument!=5 && TaggedInstruments[i].GetComponent<HingeJoint>().connectedBody==CurVehConPoint)
 				{
-					Curr_PCD=zxc0[i].GetComponent<PseudoCollisionDetector>();
+					Curr_PCD=TaggedInstruments[i].GetComponent<PseudoCollisionDetector>();
 					points=Curr_PCD.points;
 					RB_CurInstr=Curr_PCD.RB_instrument;
 				}
@@ -418,20 +417,20 @@ public class GameManager : MonoBehaviour {
 
 	private void FindNearestInstrument()
 	{
-		GameObject[] zxc=GameObject.FindGameObjectsWithTag("Instrument");
+		GameObject[] TaggedInstruments=GameObject.FindGameObjectsWithTag("Instrument");
 		float MinDist=1000000000;
 		NearestInstrument=null;
-		for(int i=0; i<zxc.Length;i++)
+		for(int i=0; i<TaggedInstruments.Length;i++)
 		{
-			if(zxc[i].GetComponent<PseudoCollisionDetector>().TypeOfInstrument!=5)
+			if(TaggedInstruments[i].GetComponent<PseudoCollisionDetector>().TypeOfInstrument!=5)
 			{
 				// Squared distance, so the limit of 20 below means about 4.5 units of real
 				// distance.
-				float dist=(CurrentVehicleConnectionPoint.transform.position-zxc[i].transform.position).sqrMagnitude;
-				if(dist<MinDist && zxc[i].GetComponent<HingeJoint>().connectedBody==null)
+				float dist=(CurrentVehicleConnectionPoint.transform.position-TaggedInstruments[i].transform.position).sqrMagnitude;
+				if(dist<MinDist && TaggedInstruments[i].GetComponent<HingeJoint>().connectedBody==null)
 				{
 					MinDist=dist;
-					NearestInstrument=zxc[i];
+					NearestInstrument=TaggedInstruments[i];
 				}
 			}
 		}
@@ -660,20 +659,20 @@ public class GameManager : MonoBehaviour {
 
 	private void CheckIfInstrNearby() //Same search as FindNearestInstrument(), only for checking
 	{
-		GameObject[] zxc=GameObject.FindGameObjectsWithTag("Instrument");
+		GameObject[] TaggedInstruments=GameObject.FindGameObjectsWithTag("Instrument");
 		float MinDist=1000000000;
 		
 			NearestInstrument=null;
 		
-		for(int i=0; i<zxc.Length;i++)
+		for(int i=0; i<TaggedInstruments.Length;i++)
 		{
-			if(zxc[i].GetComponent<PseudoCollisionDetector>().TypeOfInstrument!=5)
+			if(TaggedInstruments[i].GetComponent<PseudoCollisionDetector>().TypeOfInstrument!=5)
 			{
-				float dist=(CurrentVehicleConnectionPoint.transform.position-zxc[i].transform.position).sqrMagnitude;
-				if(dist<MinDist && zxc[i].GetComponent<HingeJoint>().connectedBody==null)
+				float dist=(CurrentVehicleConnectionPoint.transform.position-TaggedInstruments[i].transform.position).sqrMagnitude;
+				if(dist<MinDist && TaggedInstruments[i].GetComponent<HingeJoint>().connectedBody==null)
 				{
 					MinDist=dist;
-					NearestInstrument=zxc[i];
+					NearestInstrument=TaggedInstruments[i];
 				}
 			}
 		}
