@@ -152,8 +152,7 @@ public class AllCellsManager : MonoBehaviour {
 			for (int z = 0; z < MaxZ; z++) {
 				SingleCellController SCC = _singleCellContr [x, z];
 				if (SCC.Wet && SCC.Plugged) {
-					float CurrentGrowStage = SCC.GrowProgress; 
-					if (CurrentGrowStage + dT > 1f) {
+					if (SCC.GrowProgress + dT > 1f) {
 						SCC.GrowProgress = 1f;
 						CurrentCulture (SCC).localScale = Vector3.one;
 					} else {
